@@ -210,10 +210,11 @@ namespace XNetSocketClient
 
             lock (_tcpLock)
             {
+                // Set before the worker starts, so a stop asked at the first poll is not lost.
+                env.TcpCommStatus = CommStatus.Comming;
                 ThreadPool.QueueUserWorkItem(
                     (obj) =>
                     {
-                        env.TcpCommStatus = CommStatus.Comming;
                         while (env.NeedComm())
                         {
                             env.CalcPackageBuf();

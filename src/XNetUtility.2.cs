@@ -176,8 +176,8 @@ namespace XNetSocketClient
             UserName = Encoding.ASCII.GetBytes(username);
             UserPsw = Encoding.ASCII.GetBytes(userpsw);
 
-            if (Psw.Length > 32) throw new Exception("psw length invalid");
-            if (UserName.Length > 8) throw new Exception("user name length invalid");
+            if (Psw.Length > 8) throw new Exception("psw length invalid");
+            if (UserName.Length > 32) throw new Exception("user name length invalid");
             if (UserPsw.Length > 8) throw new Exception("user psw length invalid");
 
             // Resizes each field to a fixed width of 8, 32 or 8 bytes, filling unused space with
