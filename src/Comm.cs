@@ -76,7 +76,7 @@ namespace XNetSocketClient
         }
     }
 
-    public class XNetComm
+    public class XNetComm : IXNetConfigReadWrite
     {
         private XNet _net;
 
@@ -127,6 +127,16 @@ namespace XNetSocketClient
         internal void Read(RegAddr addr, short[] buf)
         {
             Read((byte)addr.RegType, addr.Num, buf);
+        }
+
+        public void ConfigNetwork_Read(byte comNum, byte[] buf)
+        {
+            _net.ConfigNetwork_Read(comNum, buf);
+        }
+
+        public void ConfigNetwork_Write(byte comNum, byte[] buf)
+        {
+            _net.ConfigNetwork_Write(comNum, buf);
         }
 
         internal void WriteFlashValidate()

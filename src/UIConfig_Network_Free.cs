@@ -96,6 +96,8 @@ namespace XNetSocketClient
 
         private void combCom_SelectedIndexChanged(object sender, EventArgs e)
         {
+            // A drop-down list under Mono raises no TextChanged when an item is chosen.
+            combCom_TextChanged(sender, e);
         }
 
         private void combCom_TextChanged(object sender, EventArgs e)

@@ -272,6 +272,7 @@ namespace XNetSocketClient {
                 resources.GetString("combCom.Items9")});
             combCom.Name = "combCom";
             combCom.TextChanged += combCom_TextChanged;
+            combCom.SelectedIndexChanged += combCom_TextChanged;
             //
             // txtSendDelayTime
             //
@@ -313,6 +314,7 @@ namespace XNetSocketClient {
                 resources.GetString("combMode.Items1")});
             combMode.Name = "combMode";
             combMode.TextChanged += combMode_TextChanged;
+            combMode.SelectedIndexChanged += combMode_TextChanged;
             //
             // numStationNum
             //

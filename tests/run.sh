@@ -11,5 +11,6 @@ if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || [ ! -d /u
     mono-runtime mono-devel libmono-system-windows-forms4.0-cil libgdiplus xvfb xauth
 fi
 dotnet build tests/XNetSocketClient.Tests.csproj
+dotnet build example/Example.csproj
 packages="$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')"
 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/XNetSocketClient.Tests.dll
