@@ -146,11 +146,15 @@ namespace XNetSocketClient.Tests
         {
             var stream = new XNetStream(Server.Find(Server.Start()));
             var data = Enumerable.Repeat((byte)1, 10 * 20480).ToArray();
-            stream.Write(7, data, (total, offset) => false);
-            Thread.Sleep(200);
-            byte[] back;
-            stream.Read(7, out back);
-            Assert.Equal(0, back[back.Length - 1]);
+            // a few times over, because a lost stop shows only when the worker starts late
+            for (int fileNo = 7; fileNo < 10; fileNo++)
+            {
+                stream.Write(fileNo, data, (total, offset) => false);
+                Thread.Sleep(200);
+                byte[] back;
+                stream.Read(fileNo, out back);
+                Assert.Equal(0, back[back.Length - 1]);
+            }
         }
 
         [Fact]
