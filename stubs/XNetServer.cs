@@ -34,20 +34,16 @@ namespace XNetServerStub
             _devAddr = devAddr;
             // type(2) serial(1) model(1) days(2, hex) num(2) and two zero bytes, big-endian
             var p = devId.Split('-');
-            _devId = new byte[10];
-            Put(_devId, 0, ushort.Parse(p[0]));
-            _devId[2] = byte.Parse(p[1]);
-            _devId[3] = byte.Parse(p[2]);
-            Put(_devId, 4, Convert.ToUInt16(p[3], 16));
-            Put(_devId, 6, ushort.Parse(p[4]));
+            var id = new List<byte>();
+            Add(id, ushort.Parse(p[0]), 2);
+            Add(id, byte.Parse(p[1]), 1);
+            Add(id, byte.Parse(p[2]), 1);
+            Add(id, Convert.ToUInt16(p[3], 16), 2);
+            Add(id, ushort.Parse(p[4]), 2);
+            Add(id, 0, 2);
+            _devId = id.ToArray();
             _password = Encoding.ASCII.GetBytes(password);
             Array.Resize(ref _password, 8);
-        }
-
-        static void Put(byte[] b, int at, ushort v)
-        {
-            b[at] = (byte)(v >> 8);
-            b[at + 1] = (byte)v;
         }
 
         public static void Main(string[] args)

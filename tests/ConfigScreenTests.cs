@@ -50,21 +50,13 @@ namespace XNetSocketClient.Tests
             return captions;
         }
 
-        static UIConfig_Network Open(Form form)
-        {
-            var ui = new UIConfig_Network { Dock = DockStyle.Fill };
-            form.Controls.Add(ui);
-            form.Show();
-            return ui;
-        }
-
         [Fact]
         public void WriteToPlc_ThenReadFromPlc()
         {
             var comm = new XNetComm(Server.Find(Server.Start()));
             using (var form = new Form())
             {
-                var ui = Open(form);
+                var ui = UI.Open(form);
                 ui.DataToTempData(new ConfigDataList { Modbus("COM1"), Free("COM2") });
                 ui.WriteToPLC(comm, true, 9);
 
@@ -84,7 +76,7 @@ namespace XNetSocketClient.Tests
             var xnet = Server.Find(Server.Start());
             using (var form = new Form())
             {
-                var ui = Open(form);
+                var ui = UI.Open(form);
                 ui.DataToTempData(new ConfigDataList { Modbus("COM1"), Free("COM2") });
                 ui.WriteToPLC(new XNetComm(xnet), false, 9);
             }
@@ -107,7 +99,7 @@ namespace XNetSocketClient.Tests
             {
                 using (var form = new Form())
                 {
-                    var ui = Open(form);
+                    var ui = UI.Open(form);
                     ui.DataToTempData(new ConfigDataList { XNetworkConfig.Create(), Modbus("COM0"), Modbus("COM5"), Modbus("COM1") });
                     Assert.Equal(new[] { "提示信息" }, CloseMessageBoxes(form, () => ui.WriteToPLC(comm, true, 4)));
                     Assert.Equal(new[] { "COM1" }, ui.GetUsedSerial());
@@ -131,7 +123,7 @@ namespace XNetSocketClient.Tests
         {
             using (var form = new Form())
             {
-                var ui = Open(form);
+                var ui = UI.Open(form);
                 var origin = new ConfigDataList { Modbus("COM1"), Free("COM2") };
                 ui.DataToTempData(origin);
                 var modbusUI = UI.Find<Control>(form, "uiConfig_Network_Modbus1");

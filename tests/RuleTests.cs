@@ -89,9 +89,7 @@ namespace XNetSocketClient.Tests
         {
             using (var form = new Form())
             {
-                var ui = new UIConfig_Network { Dock = DockStyle.Fill };
-                form.Controls.Add(ui);
-                form.Show();
+                var ui = UI.Open(form);
                 ui.DataToTempData(new ConfigDataList { XNetworkConfig.Create() });
 
                 Assert.True(UI.Find<Control>(form, "uiConfigList1").Visible);

@@ -12,5 +12,14 @@ namespace XNetSocketClient.Tests
         {
             return (T)root.Controls.Find(name, true)[0];
         }
+
+        /// <summary>Shows a UIConfig_Network filling the form.</summary>
+        public static UIConfig_Network Open(Form form)
+        {
+            var ui = new UIConfig_Network { Dock = DockStyle.Fill };
+            form.Controls.Add(ui);
+            form.Show();
+            return ui;
+        }
     }
 }
