@@ -9,11 +9,10 @@ namespace XNetSocketClient {
             _dst = dst;
         }
         public void SourceToDest() {
-            // Copies the reference only; afterwards both fields hold the same object.
-            _dst = _src;
+            _dst.Value = _src.Value;
         }
         public void DestToSource() {
-            _src = _dst;
+            _src.Value = _dst.Value;
         }
     }
 
@@ -50,7 +49,7 @@ namespace XNetSocketClient {
             }
             set {
                 var v = _convertValue == null ? value : _convertValue(value);
-                _setValue(value);
+                _setValue(v);
             }
         }
     }

@@ -66,7 +66,7 @@ namespace XNetSocketClient
         }
         public unsafe void Write(byte* val, int size)
         {
-            if (!(_size + size < _buf.Length))
+            if (!(_size + size <= _buf.Length))
             {
                 throw new IndexOutOfRangeException();
             }

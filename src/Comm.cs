@@ -55,9 +55,8 @@ namespace XNetSocketClient
         {
             var oldInstance = _instance;
             CommTcp tcp = new CommTcp(ip, port);
-            // A failed connect is not checked here. The XNet is built around the socket whether or
-            // not it connected.
-            tcp.Connect();
+            if (!tcp.Connect())
+                throw new Exception(XNetUtility.NationString("未建立起通信连接_en:No communication connection established"));
             _instance = new XNet(new XNetConnectParams(comPort, devType, null, null), tcp);
             _comm = new XNetComm(_instance);
 

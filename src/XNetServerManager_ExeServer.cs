@@ -70,6 +70,7 @@ namespace XNetSocketClient
             // Matches by file name without extension, so any process with that name counts, and
             // with several only the first is used.
             Process[] pro = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(path));
+            for (int i = 1; i < pro.Length; i++) pro[i].Dispose();
             return pro.Length > 0 ? pro[0] : null;
         }
 
@@ -77,7 +78,8 @@ namespace XNetSocketClient
         {
             get
             {
-                return GetProcess(GetServerPath()) != null;
+                using (Process pro = GetProcess(GetServerPath()))
+                    return pro != null;
             }
         }
         static public void Stop()
@@ -87,6 +89,7 @@ namespace XNetSocketClient
                 return;
 
             pro.Kill();
+            pro.Dispose();
         }
         static public string ErrInfo = string.Empty;
         /// <summary>
@@ -120,6 +123,7 @@ namespace XNetSocketClient
                     Thread.Sleep(100);
                     Process.Start(psi);
                 }
+                pro.Dispose();
             }
             else
             {

@@ -25,18 +25,20 @@ namespace XNetSocketClient
         {
             get
             {
-                ServiceController sc = new ServiceController(ServerName);
-                return sc.Status == ServiceControllerStatus.Running;
+                using (ServiceController sc = new ServiceController(ServerName))
+                    return sc.Status == ServiceControllerStatus.Running;
 
             }
         }
         static public void Stop()
         {
-            ServiceController sc = new ServiceController(ServerName);
-            if (sc.Status == ServiceControllerStatus.Stopped)
-                return;
+            using (ServiceController sc = new ServiceController(ServerName))
+            {
+                if (sc.Status == ServiceControllerStatus.Stopped)
+                    return;
 
-            sc.Stop();
+                sc.Stop();
+            }
         }
         static public bool Start(bool isNeedStop)
         {
@@ -72,6 +74,8 @@ namespace XNetSocketClient
             catch (Exception ex)
             {
                 ErrInfo = ex.Message;
+                sc.Close();
+                sc.Dispose();
                 return false;
             }
         }

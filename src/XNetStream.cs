@@ -208,6 +208,9 @@ namespace XNetSocketClient
                     return env.TotalBufOffset;
                 };
 
+            // Set by the worker when it ends, so a stopped transfer returns only after the packet
+            // under way is done.
+            var workerDone = new ManualResetEvent(false);
             lock (_tcpLock)
             {
                 // Set before the worker starts, so a stop asked at the first poll is not lost.
@@ -232,9 +235,11 @@ namespace XNetSocketClient
                             }
                         }
                         env.TcpCommStatus = CommStatus.Stopped;
+                        workerDone.Set();
                     });
 
                 wait(fileNo, env.TotalBuf.Length, GetStatus, Stop, progress);
+                workerDone.WaitOne();
             }
         }
 

@@ -47,6 +47,7 @@ namespace XNetSocketClient.Tests
             string errmsg;
             Assert.Null(XNet.FindLocalDevice(Server.Ip, closed, DeviceType.PLC_XD, out errmsg));
             Assert.Equal("未建立起通信连接", errmsg);
+            Assert.Equal(errmsg, Assert.Throws<Exception>(() => XNetGlobal.Connect(DeviceType.PLC_XD, Server.Ip, closed, 0)).Message);
 
             int port = Server.Start();
             Assert.Null(XNet.FindLocalDevice(Server.Ip, port, DeviceType.PLC_XE, out errmsg));
@@ -146,6 +147,7 @@ namespace XNetSocketClient.Tests
         {
             var stream = new XNetStream(Server.Find(Server.Start()));
             var data = Enumerable.Repeat((byte)1, 10 * 20480).ToArray();
+            stream.Write(10, data);
             // a few times over, because a lost stop shows only when the worker starts late
             for (int fileNo = 7; fileNo < 10; fileNo++)
             {
@@ -154,6 +156,12 @@ namespace XNetSocketClient.Tests
                 byte[] back;
                 stream.Read(fileNo, out back);
                 Assert.Equal(0, back[back.Length - 1]);
+
+                // a read stopped after its first packet returns once the packet under way is in
+                stream.Read(10, out back, (total, offset) => offset == 0);
+                var returned = (byte[])back.Clone();
+                Thread.Sleep(200);
+                Assert.Equal(returned, back);
             }
         }
 

@@ -85,6 +85,19 @@ namespace XNetSocketClient.Tests
         }
 
         [Fact]
+        public void BindPairs_MoveConvertedValues()
+        {
+            object text = "21", number = null;
+            var binds = new BindCollection { new BindPair(
+                new BindFuncObj(() => text, v => text = v),
+                new BindFuncObj(() => number, v => number = v).AddConverter(v => int.Parse((string)v) * 2)) };
+            binds.SourceToDest();
+            Assert.Equal(42, number);
+            binds.DestToSource();
+            Assert.Equal(42, text);
+        }
+
+        [Fact]
         public void ConfigScreen_OpensWithItsThreeParts()
         {
             using (var form = new Form())
