@@ -332,7 +332,7 @@ namespace XNetSocketClient
             {
                 // Sends only and waits for no reply, because the connection is closed right
                 // afterwards.
-                StartWrite(0x80, false, XNetErr.Manage_delete_socket);
+                StartWrite(AccessType.Manage_delete_socket, false, XNetErr.Manage_delete_socket);
 
                 Send();
             }
@@ -346,7 +346,7 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x81, false, XNetErr.Manage_config_comport);
+                StartWrite(AccessType.Manage_config_comport, false, XNetErr.Manage_config_comport);
                 _bw.Write(comNum);
 
                 // The flag stays false if the exchange throws, and becomes true only after the
@@ -363,9 +363,9 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x01, true, XNetErr.Manage_config_network_read);
+                StartWrite(AccessType.Common_config_network, true, XNetErr.Manage_config_network_read);
                 // Action byte 1 means write; Cmd_ConfigNetwork_Read sends 0 for read.
-                _bw.Write((byte)1);
+                _bw.Write(XNetworkConfigConstParam.WRITE);
                 _bw.Write(type);
                 // The port-number byte is present only when existCom is true. Type 1 (network)
                 // sends it; types 2 and 4 do not.
@@ -380,8 +380,8 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x01, true, XNetErr.Manage_config_network_read);
-                _bw.Write((byte)0);
+                StartWrite(AccessType.Common_config_network, true, XNetErr.Manage_config_network_read);
+                _bw.Write(XNetworkConfigConstParam.READ);
                 _bw.Write(type);
                 if(existCom) _bw.Write(comNum);
 
@@ -403,31 +403,31 @@ namespace XNetSocketClient
 
 		internal void ConfigNetwork_Read(byte comNum, byte[] buf)
 		{
-			ConfigNetworkType_Read(1,true,comNum,buf);
+			ConfigNetworkType_Read(XNetworkConfigConstParam.TYPE_PortParam,true,comNum,buf);
 		}
 
 		internal void ConfigNetwork_Write(byte comNum, byte[] buf)
 		{
-			ConfigNetworkType_Write(1,true,comNum, buf);
+			ConfigNetworkType_Write(XNetworkConfigConstParam.TYPE_PortParam,true,comNum, buf);
 		}
 
 		internal void ConfigDevice_Read(byte[] buf)
 		{
-			ConfigNetworkType_Read(2,false,0,buf);
+			ConfigNetworkType_Read(XNetworkConfigConstParam.TYPE_DeviceParam,false,0,buf);
 		}
 
 		internal void ConfigDevice_Write(byte[] buf)
 		{
-			ConfigNetworkType_Write(2,false,0, buf);
+			ConfigNetworkType_Write(XNetworkConfigConstParam.TYPE_DeviceParam,false,0, buf);
 		}
 		internal void ConfigSLP_Read(byte[] buf)
 		{
-			ConfigNetworkType_Read(4, false, 0, buf);
+			ConfigNetworkType_Read(XNetworkConfigConstParam.TYPE_SLP, false, 0, buf);
 		}
 
 		internal void ConfigSLP_Write(byte[] buf)
 		{
-			ConfigNetworkType_Write(4, false, 0, buf);
+			ConfigNetworkType_Write(XNetworkConfigConstParam.TYPE_SLP, false, 0, buf);
 		}
 
 		/// <summary>
@@ -438,7 +438,7 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x82, false, XNetErr.Manage_delete_comport);
+                StartWrite(AccessType.Manage_delete_comport, false, XNetErr.Manage_delete_comport);
 
                 _bw.Write(comNum);
 
@@ -460,7 +460,7 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x00, false, XNetErr.Common_find_device);
+                StartWrite(AccessType.Common_find_device, false, XNetErr.Common_find_device);
                 _bw.Write(comNum);
                 _bw.Write(type);
                 _bw.Write(serial);
@@ -489,7 +489,7 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x07, false, XNetErr.Common_find_device);
+                StartWrite(AccessType.Common_find_device_byid, false, XNetErr.Common_find_device);
                 _bw.Write(comNum);
                 _bw.Write(devid);
 
@@ -513,9 +513,9 @@ namespace XNetSocketClient
             int commCount;
             lock (_lock)
             {
-                StartWrite(0x02, true, XNetErr.Common_BitWord);
+                StartWrite(AccessType.Common_BitWord, true, XNetErr.Common_BitWord);
                 //读写方式
-                _bw.Write((byte)0x01);
+                _bw.Write(AccessMode.BWO_reliable_nourgent_read);
                 _bw.Write(objType);
                 _bw.Write(objAddr, 3);
                 _bw.Write(count);
@@ -552,9 +552,9 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x02, true, XNetErr.Common_BitWord);
+                StartWrite(AccessType.Common_BitWord, true, XNetErr.Common_BitWord);
                 //读写方式
-                _bw.Write((byte)0x81);
+                _bw.Write(AccessMode.BWO_reliable_nourgent_write);
                 _bw.Write(objType);
                 _bw.Write(objAddr, 3);
                 _bw.Write(count);
@@ -582,7 +582,7 @@ namespace XNetSocketClient
 		{
             lock (_lock)
             {
-                StartWrite(0x05, false, XNetErr.Common_connect_remote_device);
+                StartWrite(AccessType.Common_Connect_Remote_Device, false, XNetErr.Common_connect_remote_device);
                 _bw.Write(devid);
                 _bw.Write(username);
                 _bw.Write(userpsw);
@@ -598,8 +598,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x01);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.Apply_Read);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
 
@@ -614,8 +614,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x02);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.Apply_Write);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
                 _bw.Write(curOffset);
@@ -635,8 +635,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x11);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.Begin_Read_async);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
                 _bw.Write(offset);
@@ -660,8 +660,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x12);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.Begin_Write_async);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
                 _bw.Write(offset);
@@ -684,8 +684,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x21);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.ReadWrite_Status);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
 
@@ -702,8 +702,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x80);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.Stop);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
 
@@ -717,8 +717,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x13);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.Begin_Read_sync);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
                 _bw.Write(offset);
@@ -736,8 +736,8 @@ namespace XNetSocketClient
         {
             lock (_lock)
             {
-                StartWrite(0x03, true, XNetErr.Common_Stream_Apply_Read);
-                _bw.Write((byte)0x14);
+                StartWrite(AccessType.Common_Stream, true, XNetErr.Common_Stream_Apply_Read);
+                _bw.Write(StreamCmd.Begin_Write_sync);
                 _bw.Write(objType);
                 _bw.Write(objNo, 3);
                 _bw.Write(offset);

@@ -104,9 +104,9 @@ namespace XNetSocketClient
 			{
 				bw.Write(XNetUtility.StringToBuf(enableusers[i], LEN_NAME));
 			}
-			if(enableusers.Count<8)
+			if(enableusers.Count<COUNT_ENABLE_USER)
 			{
-				bw.Write(new byte[(8-enableusers.Count)*LEN_NAME]);
+				bw.Write(new byte[(COUNT_ENABLE_USER-enableusers.Count)*LEN_NAME]);
 			}
 
             // Expects four dotted decimal parts each 0 to 255; otherwise Parse or the indexing

@@ -129,7 +129,7 @@ namespace XNetSocketClient
             {
                 // Setting bit 0x20 in the command code marks a remote frame. That frame carries
                 // the device ID before the addresses.
-                bw.Write((byte)(cmdCode | 0x20));
+                bw.Write((byte)(cmdCode | AccessType.REMOTE_ACCESS));
 
                 bw.Write(RemoteParams.DevID);
 

@@ -55,13 +55,13 @@ namespace XNetSocketClient
         private int GetReadWriteStatusByFile(int fileNo)
         {
             int file_pos;
-            _net.Cmd_Stream_ReadWrite_Status(1, fileNo, out file_pos);
+            _net.Cmd_Stream_ReadWrite_Status(ObjType.Stream_PLC, fileNo, out file_pos);
             return file_pos;
         }
         private int StopReadWriteByFile(int fileNo)
         {
             int file_pos;
-            _net.Cmd_Stream_Stop(1, fileNo, out file_pos);
+            _net.Cmd_Stream_Stop(ObjType.Stream_PLC, fileNo, out file_pos);
             return file_pos;
         }
 
@@ -78,8 +78,8 @@ namespace XNetSocketClient
 
                 // The write must be announced with its total length before the asynchronous send
                 // starts.
-                _net.Cmd_Stream_Apply_Write(1, fileNo, buf.Length, 0, buf.Length);
-                _net.Cmd_Stream_Begin_Write_async(1, fileNo, 0, str_tempfile);
+                _net.Cmd_Stream_Apply_Write(ObjType.Stream_PLC, fileNo, buf.Length, 0, buf.Length);
+                _net.Cmd_Stream_Begin_Write_async(ObjType.Stream_PLC, fileNo, 0, str_tempfile);
 
                 // The file is deleted only after wait returns, because the send reads from it
                 // until then.
@@ -101,8 +101,8 @@ namespace XNetSocketClient
 
                 int dwrecv;
                 // dwrecv is set to the byte count that wait expects for this read.
-                _net.Cmd_Stream_Apply_Read(1, fileNo, out dwrecv);
-                _net.Cmd_Stream_Begin_Read_async(1, fileNo, 0, str_tempfile);
+                _net.Cmd_Stream_Apply_Read(ObjType.Stream_PLC, fileNo, out dwrecv);
+                _net.Cmd_Stream_Begin_Read_async(ObjType.Stream_PLC, fileNo, 0, str_tempfile);
 
                 // After a stop, dwrecv is the offset reached, not the full announced length.
                 dwrecv = wait(fileNo, dwrecv, GetReadWriteStatusByFile, StopReadWriteByFile, progress);
@@ -250,7 +250,7 @@ namespace XNetSocketClient
             env.TotalBuf = buf;
 
             // The total length is announced once, before any packet is sent.
-            _net.Cmd_Stream_Apply_Write(1, fileNo, buf.Length, 0, buf.Length);
+            _net.Cmd_Stream_Apply_Write(ObjType.Stream_PLC, fileNo, buf.Length, 0, buf.Length);
 
             ReadWrite(env, fileNo, progress,
                 () =>
@@ -259,14 +259,14 @@ namespace XNetSocketClient
                     // offset.
                     env.TotalBufToPackageBuf();
 
-                    _net.Cmd_Stream_Begin_Write_sync(1, fileNo, env.TotalBufOffset, env.PackageBuf);
+                    _net.Cmd_Stream_Begin_Write_sync(ObjType.Stream_PLC, fileNo, env.TotalBufOffset, env.PackageBuf);
                 });
         }
 
         public void Read(int fileNo, out byte[] buf, Func<int, int, bool> progress)
         {
             int dwrecv;
-            _net.Cmd_Stream_Apply_Read(1, fileNo, out dwrecv);
+            _net.Cmd_Stream_Apply_Read(ObjType.Stream_PLC, fileNo, out dwrecv);
 
             CommEnv env = new CommEnv();
             // Sized to the length the device reported, so the last packet is sized from it as
@@ -276,7 +276,7 @@ namespace XNetSocketClient
             ReadWrite(env, fileNo, progress,
                 () =>
                 {
-                    _net.Cmd_Stream_Begin_Read_sync(1, fileNo, env.TotalBufOffset, env.PackageBuf);
+                    _net.Cmd_Stream_Begin_Read_sync(ObjType.Stream_PLC, fileNo, env.TotalBufOffset, env.PackageBuf);
                     // Copies the packet into place only after it has been received.
                     env.PackageBufToTotalBuf();
                 });
@@ -290,20 +290,19 @@ namespace XNetSocketClient
         /// </summary>
         public void Write(int fileNo, byte[] buf)
         {
-            _net.Cmd_Stream_Apply_Write(1, fileNo, buf.Length, 0, buf.Length);
+            _net.Cmd_Stream_Apply_Write(ObjType.Stream_PLC, fileNo, buf.Length, 0, buf.Length);
 
             ArraySlice<byte> ArrayBuf = ArraySlice.New(buf);
 
-            int DefaultPerPackageLen = 20 * 1024;
             int FilePos = 0;
             int Length = buf.Length;
             while (Length > 0)
             {
                 // A slice views buf directly at the current offset. The last slice holds whatever
                 // is left.
-                ArraySlice<byte> PackageBuf = ArrayBuf.Slice(FilePos, (Length > DefaultPerPackageLen ? DefaultPerPackageLen : Length));
+                ArraySlice<byte> PackageBuf = ArrayBuf.Slice(FilePos, (Length > CommEnv.DefaultPerPackageLen ? CommEnv.DefaultPerPackageLen : Length));
 
-                _net.Cmd_Stream_Begin_Write_sync(1, fileNo, FilePos, PackageBuf);
+                _net.Cmd_Stream_Begin_Write_sync(ObjType.Stream_PLC, fileNo, FilePos, PackageBuf);
 
                 FilePos += PackageBuf.Length;
                 Length -= PackageBuf.Length;
@@ -312,7 +311,7 @@ namespace XNetSocketClient
         public void Read(int fileNo, out byte[] buf)
         {
             int dwrecv;
-            _net.Cmd_Stream_Apply_Read(1, fileNo, out dwrecv);
+            _net.Cmd_Stream_Apply_Read(ObjType.Stream_PLC, fileNo, out dwrecv);
             buf = new byte[dwrecv];
 
             // Reads in packets of 32768 bytes, which differs from the 20 KiB size used for writes.
@@ -323,7 +322,7 @@ namespace XNetSocketClient
                 // Each packet fills buf directly at FilePos. An empty announced length leaves buf
                 // empty and sends no requests.
                 ArraySlice<byte> PackageBuf = ArraySlice.New(buf, FilePos, (dwrecv < DefaultPerPackageLen ? dwrecv : DefaultPerPackageLen));
-                _net.Cmd_Stream_Begin_Read_sync(1, fileNo, FilePos, PackageBuf);
+                _net.Cmd_Stream_Begin_Read_sync(ObjType.Stream_PLC, fileNo, FilePos, PackageBuf);
 
                 FilePos += PackageBuf.Length;
                 dwrecv -= PackageBuf.Length;
