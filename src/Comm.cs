@@ -67,7 +67,7 @@ namespace XNetSocketClient
                 if (oldInstance != null)
                     oldInstance.Disconnect();
             }
-            catch (Exception ee)
+            catch (Exception)
             {
 
             }

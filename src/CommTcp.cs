@@ -69,7 +69,7 @@ namespace XNetSocketClient
                 var tmp = new byte[res];
                 // This drains only what has already arrived. Bytes that arrive after this point
                 // are not discarded.
-                var r = _stream.Read(tmp, 0, res);
+                _stream.Read(tmp, 0, res);
             }
         }
 
@@ -80,17 +80,14 @@ namespace XNetSocketClient
         public int Recv(byte[] buf, int offset, int size)
         {
             int recv = 0;
-            long elaspTicks = 0;
             _recvWatch.Reset();
             _recvWatch.Start();
             try
             {
                 while (recv < size)
                 {
-                    var ss = (int)_stream.Read(buf, offset + recv, size - recv);
-                    recv += ss;
-                    elaspTicks = _recvWatch.ElapsedMilliseconds;
-                    if (elaspTicks > _stream.ReadTimeout)
+                    recv += _stream.Read(buf, offset + recv, size - recv);
+                    if (_recvWatch.ElapsedMilliseconds > _stream.ReadTimeout)
                     {
                         _recvWatch.Stop();
                         throw new TimeoutException();
@@ -121,7 +118,6 @@ namespace XNetSocketClient
             _stream.ReadTimeout = recvTimeout;
 
             int recv = 0;
-            long elaspTicks = 0;
             _recvWatch.Reset();
             _recvWatch.Start();
             try
@@ -130,10 +126,8 @@ namespace XNetSocketClient
                 {
                     while (recv < buf.Length)
                     {
-                        var ss = (int)_stream.Read(buf, recv, buf.Length - recv);
-                        recv += ss;
-                        elaspTicks = _recvWatch.ElapsedMilliseconds;
-                        if (elaspTicks > _stream.ReadTimeout)
+                        recv += _stream.Read(buf, recv, buf.Length - recv);
+                        if (_recvWatch.ElapsedMilliseconds > _stream.ReadTimeout)
                         {
                             _recvWatch.Stop();
                             throw new TimeoutException();
@@ -177,7 +171,7 @@ namespace XNetSocketClient
             {
                 _tcp.Connect(_remoteIP, _remotePort);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // The error is discarded. _stream keeps the previous, closed stream until a later
                 // Connect succeeds.

@@ -161,10 +161,6 @@ namespace XNetSocketClient
             {
                 Recv();
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 _comm.ReceiveTimeout = oldRecvTimeOut;
@@ -290,10 +286,6 @@ namespace XNetSocketClient
 			try
 			{
 				Cmd_DeleteSocket();
-			}
-			catch(Exception)
-			{
-				throw;
 			}
 			finally
 			{
@@ -528,10 +520,8 @@ namespace XNetSocketClient
                 if (isBit)
                 {
                     commCount++;
-                    int begWordQty = 0;
-                    int wordQty = begWordQty + count;
-                    commCount += wordQty / 8;
-                    if (wordQty % 8 != 0) commCount++;
+                    commCount += count / 8;
+                    if (count % 8 != 0) commCount++;
                 }
                 else commCount += count * 2;
                 // The 3 bytes subtracted cover the length prefix and the status byte, which come

@@ -37,8 +37,7 @@ namespace XNetSocketClient
 			// Bit 7 is the remote enable flag and bits 0 to 6 the ethernet number, e.g. 0x83 gives
 			// true and 3.
 			enableRemote=(b.GetBits(7,1)==1);
-            byte eth = (byte)b.GetBits(0, 7);
-			ethernetnum = eth;
+			ethernetnum = b.GetBits(0, 7);
 			
 			savemode=br.ReadByte();
 			
@@ -70,8 +69,7 @@ namespace XNetSocketClient
 			if(arrSrvName[LEN_SERVER_NAME-1]!=0)
 				Array.Resize<byte>(ref arrSrvName,arrSrvName.Length+1);
 			
-			string name1=System.Text.Encoding.ASCII.GetString(arrSrvName);
-			serverName = name1.Trim(new char[]{'\0'});					
+			serverName = System.Text.Encoding.ASCII.GetString(arrSrvName).Trim(new char[]{'\0'});
         }
 		
 		public static byte[] ToBuf(bool enableRemote,

@@ -112,7 +112,6 @@ namespace XNetSocketClient
 
             if (!string.IsNullOrEmpty(devid))
             {
-                XNetUtility.FromDevIDString(devid, out DevID);
                 if (!XNetUtility.FromDevIDString(devid, out DevID)) throw new Exception("dev id invalid:" + devid);
             }
 

@@ -67,7 +67,7 @@ namespace XNetSocketClient {
             var mth = Regex.Match(devid, @"(?<type>\d{3})(?<serial>\d{3})(?<model>\d{3})(?<days>[0-9a-fA-F]{4})(?<num>\d{4})");
             if (!mth.Success) return false;
             var spdays = mth.Groups["days"].Value;
-            var days = (ushort)Convert.ToInt32(string.Format("{0}{1}{2}{3}", spdays[0], spdays[1], spdays[2], spdays[3]), 16);
+            var days = (ushort)Convert.ToInt32(spdays, 16);
             var bw = new BufWriter(buf);
             bw.ToBigEndian();
             bw.Write(ushort.Parse(mth.Groups["type"].Value));
