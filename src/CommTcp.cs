@@ -27,12 +27,12 @@ namespace XNetSocketClient
             {
                 _tcp.ReceiveTimeout = value;
                 // Kept so that the timeout survives ReConnect, which builds a new TcpClient and
-                // applies tmpreceive to it.
-                this.tmpreceive = value;
+                // applies _receiveTimeout to it.
+                this._receiveTimeout = value;
             }
         }
 
-        private int tmpreceive = 3000;
+        private int _receiveTimeout = 3000;
 
         private Stopwatch _recvWatch = new Stopwatch();
 
@@ -146,7 +146,7 @@ namespace XNetSocketClient
             {
                 _recvWatch.Stop();
                 // After ReConnect, _stream is a new stream. The restore then overwrites the
-                // timeout that Connect set from tmpreceive.
+                // timeout that Connect set from _receiveTimeout.
                 _stream.ReadTimeout = oldTimeout;
             }
             _recvWatch.Stop();
@@ -166,7 +166,7 @@ namespace XNetSocketClient
             else
                 _tcp = new TcpClient(new IPEndPoint(_localIp, 0));
 
-            _tcp.ReceiveTimeout = tmpreceive;
+            _tcp.ReceiveTimeout = _receiveTimeout;
             try
             {
                 _tcp.Connect(_remoteIP, _remotePort);

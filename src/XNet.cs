@@ -782,12 +782,12 @@ namespace XNetSocketClient
             // Reads in chunks of at most 2000 words. Index is advanced before curLen is updated,
             // so each chunk starts where the previous one ended; for example, 4500 words give
             // chunks at 0, 2000 and 4000.
-            int floaTotal = buf.Length, curLen = 0, index = 0;
-            while (floaTotal > 0)
+            int totalLen = buf.Length, curLen = 0, index = 0;
+            while (totalLen > 0)
             {
                 index += curLen;
-                curLen = floaTotal > WORD_COUNT ? WORD_COUNT : floaTotal;
-                floaTotal -= curLen;
+                curLen = totalLen > WORD_COUNT ? WORD_COUNT : totalLen;
+                totalLen -= curLen;
                 // The lambda runs synchronously inside the call, so capturing index and curLen
                 // here is reliable.
                 Cmd_ReadBitWord(false, objType, objAddr + index, (ushort)curLen, (ptr, size) =>
@@ -801,12 +801,12 @@ namespace XNetSocketClient
         //直接写16位方式
         public void WriteWords(byte objType, Int32 objAddr, Int16[] buf)
         {
-            int floatTotal = buf.Length, curLen = 0, index = 0;
-            while (floatTotal > 0)
+            int totalLen = buf.Length, curLen = 0, index = 0;
+            while (totalLen > 0)
             {
                 index += curLen;
-                curLen = floatTotal > WORD_COUNT ? WORD_COUNT : floatTotal;
-                floatTotal -= curLen;
+                curLen = totalLen > WORD_COUNT ? WORD_COUNT : totalLen;
+                totalLen -= curLen;
                 Cmd_WriteBitWord(false, objType, objAddr + index, (ushort)curLen, (bw) => { bw.Write(buf, index, curLen); });
             }
         }

@@ -21,7 +21,7 @@ namespace XNetSocketClient
                 return XNetUtility.NationString(nInfo);
             }
         }
-        public XNetErrShowEnum nShowMode;
+        public XNetErrShowEnum ShowMode;
         /// <summary>
         /// The counter starts at 1, so 0 never names an item; GetErrInfo treats 0 as no error.
         /// </summary>
@@ -53,7 +53,7 @@ namespace XNetSocketClient
             ErrNo = GlobalErrCounter++;
             Code = code;
             nInfo = info;
-            nShowMode = showMode;
+            ShowMode = showMode;
         }
         public override string ToString()
         {
@@ -289,7 +289,7 @@ namespace XNetSocketClient
         public static string ErrString(XNetErr err, XNetErrItem item)
         {
             string state = string.Empty;
-            switch (item.nShowMode)
+            switch (item.ShowMode)
             {
                 case XNetErrShowEnum.Success:
                     state = item.Info;
