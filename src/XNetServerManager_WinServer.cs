@@ -67,16 +67,17 @@ namespace XNetSocketClient
                 // false result.
                 sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
 
-                sc.Close();
-                sc.Dispose();
                 return true;
             }
             catch (Exception ex)
             {
                 ErrInfo = ex.Message;
+                return false;
+            }
+            finally
+            {
                 sc.Close();
                 sc.Dispose();
-                return false;
             }
         }
     }
